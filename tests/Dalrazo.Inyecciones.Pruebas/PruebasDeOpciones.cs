@@ -17,7 +17,7 @@ namespace Dalrazo.Inyecciones.Configuraciones.Pruebas
             public int Veces { get; set; }
         }
 
-        private static readonly IConfiguration configuracion = new ConfigurationBuilder()
+        internal static readonly IConfiguration configuracion = new ConfigurationBuilder()
             .AddInMemoryCollection(new Dictionary<string, string> { ["Saludo:Texto"] = "hola", ["Saludo:Veces"] = "2" })
             .Build();
 

@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
-using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
 using System.Collections.Generic;
@@ -14,11 +13,6 @@ namespace Dalrazo.Inyecciones.Configuraciones.Pruebas
     /// </summary>
     public class PruebasDeProveedores
     {
-        public class OpcionesDeNombre
-        {
-            public string Nombre { get; set; }
-        }
-
         [Fact]
         public void ElProveedorDeInyeccionGuardaCadaOpcionUnaVezYLasAplica()
         {
@@ -27,20 +21,17 @@ namespace Dalrazo.Inyecciones.Configuraciones.Pruebas
             Assert.Same(proveedor.Opciones(), proveedor.Opciones());
             Assert.Same(proveedor.Inyecciones(), proveedor.Inyecciones());
             proveedor.Servicios().IncluyeSingleton<List<string>>();
-            proveedor.Opciones().Incluye<OpcionesDeNombre>(c => c.GetSection("Opciones"));
+            proveedor.Opciones().Incluye<PruebasDeOpciones.OpcionesDeSaludo>(c => c.GetSection("Saludo"));
             proveedor.Inyecciones().Usa(s => s.AddSingleton("libre"));
 
-            var configuracion = new ConfigurationBuilder()
-                .AddInMemoryCollection(new Dictionary<string, string> { ["Opciones:Nombre"] = "Ana" })
-                .Build();
             var servicios = new ServiceCollection();
             servicios.ConfiguraServicios(proveedor);
-            servicios.ConfiguraOpciones(proveedor, configuracion);
+            servicios.ConfiguraOpciones(proveedor, PruebasDeOpciones.configuracion);
             servicios.ConfiguraInyecciones(proveedor);
 
             var resueltos = servicios.BuildServiceProvider();
             Assert.NotNull(resueltos.GetRequiredService<List<string>>());
-            Assert.Equal("Ana", resueltos.GetRequiredService<IOptions<OpcionesDeNombre>>().Value.Nombre);
+            Assert.Equal("hola", resueltos.GetRequiredService<IOptions<PruebasDeOpciones.OpcionesDeSaludo>>().Value.Texto);
             Assert.Equal("libre", resueltos.GetRequiredService<string>());
         }
 
