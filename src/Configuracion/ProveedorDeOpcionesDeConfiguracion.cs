@@ -18,7 +18,7 @@ namespace Dalrazo.Inyecciones.Configuraciones
         public T Dame<T>()
             where T : class, IOpcionesDeConfiguracion
         {
-            if (opciones.TryGetValue(typeof(T), out var tipos)) return tipos as T;
+            if (opciones.TryGetValue(typeof(T), out var valor)) return valor as T;
             else return default;
         }
 
