@@ -87,13 +87,13 @@ namespace Dalrazo.Inyecciones.Configuraciones
             var opciones = configuraciones.FirstOrDefault(c => c is IConfiguracion<T>);
             if (opciones != null)
             {
-                if (opciones is ConfiguracionEstandar<T>)
+                if (opciones is ConfiguracionEstandar<T> estandar)
                 {
-                    (opciones as ConfiguracionEstandar<T>).configuracion(p_configuracion).Bind(p_opciones);
+                    estandar.configuracion(p_configuracion).Bind(p_opciones);
                 }
-                else if (opciones is ConfiguracionAMedida<T>)
+                else if (opciones is ConfiguracionAMedida<T> aMedida)
                 {
-                    (opciones as ConfiguracionAMedida<T>).configuracion(p_opciones);
+                    aMedida.configuracion(p_opciones);
                 }
             }
         }
