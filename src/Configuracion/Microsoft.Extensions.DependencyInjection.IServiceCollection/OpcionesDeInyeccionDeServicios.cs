@@ -2,7 +2,6 @@ using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static Dalrazo.Inyecciones.Configuraciones.OpcionesDeInyeccionDeServicios;
 
 namespace Dalrazo.Inyecciones.Configuraciones
 {
