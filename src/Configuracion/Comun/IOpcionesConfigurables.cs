@@ -12,7 +12,7 @@ namespace Dalrazo.Inyecciones.Configuraciones
         /// <summary>
         /// Colección de configuraciones iniciales
         /// </summary>
-        System.Collections.Generic.IList<T> Configuraciones { get; }
+        IList<T> Configuraciones { get; }
         
         #region Métodos para configuraciones
 

@@ -9,7 +9,7 @@ namespace Dalrazo.Inyecciones.Configuraciones
     /// </summary>
     public class OpcionesDeConfiguraciones : IOpcionesDeConfiguracion, IOpcionesConfigurables<OpcionesDeConfiguraciones.IConfiguracion>
     {
-        System.Collections.Generic.IList<IConfiguracion> IOpcionesConfigurables<IConfiguracion>.Configuraciones => configuraciones;
+        IList<IConfiguracion> IOpcionesConfigurables<IConfiguracion>.Configuraciones => configuraciones;
 
         /// <summary>
         /// Incluye una configuración

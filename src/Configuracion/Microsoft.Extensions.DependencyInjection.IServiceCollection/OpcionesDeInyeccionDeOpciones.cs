@@ -11,7 +11,7 @@ namespace Dalrazo.Inyecciones.Configuraciones
     /// </summary>
     public partial class OpcionesDeInyeccionDeOpciones : IOpcionesDeInyeccion, IOpcionesConfigurables<OpcionesDeInyeccionDeOpciones.IConfiguracion>
     {
-        System.Collections.Generic.IList<IConfiguracion> IOpcionesConfigurables<IConfiguracion>.Configuraciones => configuraciones;
+        IList<IConfiguracion> IOpcionesConfigurables<IConfiguracion>.Configuraciones => configuraciones;
 
         #region Métodos para configuraciones
         /// <summary>

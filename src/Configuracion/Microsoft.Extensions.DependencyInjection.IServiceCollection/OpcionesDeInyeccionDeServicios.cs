@@ -24,10 +24,10 @@ namespace Dalrazo.Inyecciones.Configuraciones
             /// <summary>
             /// Tipo del elemento
             /// </summary>
-            System.Type Tipo { get; }
+            Type Tipo { get; }
         }
 
-        System.Collections.Generic.IList<IConfiguracion> IOpcionesConfigurables<IConfiguracion>.Configuraciones => configuraciones;
+        IList<IConfiguracion> IOpcionesConfigurables<IConfiguracion>.Configuraciones => configuraciones;
 
         #region Métodos para configuraciones
         /// <summary>

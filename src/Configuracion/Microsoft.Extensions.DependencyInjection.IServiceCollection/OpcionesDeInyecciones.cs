@@ -9,7 +9,7 @@ namespace Dalrazo.Inyecciones.Configuraciones
     /// </summary>
     public class OpcionesDeInyecciones : IOpcionesDeInyeccion, IOpcionesConfigurables<OpcionesDeInyecciones.IConfiguracion>
     {
-        System.Collections.Generic.IList<IConfiguracion> IOpcionesConfigurables<IConfiguracion>.Configuraciones => configuraciones;
+        IList<IConfiguracion> IOpcionesConfigurables<IConfiguracion>.Configuraciones => configuraciones;
 
         /// <summary>
         /// Usa una función de configuración
